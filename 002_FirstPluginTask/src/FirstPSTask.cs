@@ -7,7 +7,7 @@ using PostSharp.CodeModel;
 
 namespace FirstPlugin.Task
 {
-    public class FirstPSTask: PostSharp.Extensibility.Task
+    public partial class FirstPSTask: PostSharp.Extensibility.Task
     {
         public override bool Execute()
         {
