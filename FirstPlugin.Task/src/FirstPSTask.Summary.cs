@@ -5,7 +5,7 @@ namespace FirstPlugin.Task
     /// <summary>
     /// Registers a pipeline step that weaves a greeting into each marked method, then runs the default Task behaviour.
     /// </summary>
-    public partial class FirstPSTask : global::PostSharp.Extensibility.Task
+    public partial class FirstPSTask : PostSharp.Extensibility.Task
     {
     }
 }
