@@ -43,8 +43,8 @@ namespace FirstPlugin.Task
                                 writer.EmitInstruction(OpCodeNumber.Nop);
                                 writer.EmitInstruction(OpCodeNumber.Nop);
 
-                                AssemblyRefDeclaration mscorlib = base.Project.Module.FindMscorlib() as AssemblyRefDeclaration;
-                                TypeRefDeclaration console = mscorlib.FindType("System.Console", BindingOptions.Default) as TypeRefDeclaration;
+                                AssemblyRefDeclaration mscorlib = base.Project.Module.FindMscorlib();
+                                TypeRefDeclaration console = mscorlib.FindType("System.Console", BindingOptions.Default);
 
                                 foreach (MethodRefDeclaration writeLineMethod in console.MethodRefs.GetByName("WriteLine"))
                                 {
